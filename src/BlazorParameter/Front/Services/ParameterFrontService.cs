@@ -4,7 +4,6 @@ using BlazorParameter.Commons.Interfaces;
 using Hydra.Http;
 using Hydra.Http.Body;
 using Hydra.Http.Extents;
-using Hydra.Http.Headers;
 using Hydra.Uri.Extents;
 
 namespace BlazorParameter.Front.Services;
