@@ -10,59 +10,54 @@ using Newtonsoft.Json;
 
 namespace BlazorParameter.Tests;
 
-public class ServiceTests
+public class ServiceTests : ApiContext
 {
-    private readonly (ParameterFrontService Service, HttpClient Client) _api = TestApi.Start();
-
     [Fact]
     public async Task EntitiesAreAddedReadUpdatedAndDeleted()
     {
-        var service = _api.Service;
-        await service.AddOrUpdate(new ParametersFormData<Country>(new Country { Name = "France" }));
-        await service.AddOrUpdate(new ParametersFormData<Country>(new Country { Name = "Italie" }));
+        await Service.AddOrUpdate(new ParametersFormData<Country>(new Country { Name = "France" }));
+        await Service.AddOrUpdate(new ParametersFormData<Country>(new Country { Name = "Italie" }));
 
-        var countries = (await service.GetParameterEntitiesData<Country>())!.EntitiesData.Select(d => d.Entity).ToList();
+        var countries = (await Service.GetParameterEntitiesData<Country>())!.EntitiesData.Select(d => d.Entity).ToList();
         Assert.Equal(["France", "Italie"], countries.Select(c => c.Name).Order());
 
         var france = countries.Single(c => c.Name == "France");
         france.Color = "rgb(0,0,255)";
-        await service.AddOrUpdate(new ParametersFormData<Country>(france));
-        await service.Delete<Country>(countries.Single(c => c.Name == "Italie").Id);
+        await Service.AddOrUpdate(new ParametersFormData<Country>(france));
+        await Service.Delete<Country>(countries.Single(c => c.Name == "Italie").Id);
 
-        var left = Assert.Single((await service.GetParameterEntitiesData<Country>())!.EntitiesData);
+        var left = Assert.Single((await Service.GetParameterEntitiesData<Country>())!.EntitiesData);
         Assert.Equal((france.Id, "rgb(0,0,255)"), (left.Entity.Id, left.Entity.Color));
     }
 
     [Fact]
     public async Task HeaderAndSelectValuesReachTheCaller()
     {
-        var service = _api.Service;
-        await service.AddOrUpdate(new ParametersFormData<Country>(new Country { Name = "Espagne" }));
+        await Service.AddOrUpdate(new ParametersFormData<Country>(new Country { Name = "Espagne" }));
 
-        var header = await service.GetParameterHeaderData<City>();
+        var header = await Service.GetParameterHeaderData<City>();
         var countryColumn = header.Columns.Single(c => c.PropertyName == nameof(City.CountryId));
         Assert.Equal(("Pays", EParameterType.Entity), (countryColumn.Name, countryColumn.EParameterType));
-        Assert.Equal(nameof(City.CountryId), (await service.GetParameterHeaderData<Country>()).ChildsData[typeof(City).FullName!]);
+        Assert.Equal(nameof(City.CountryId), (await Service.GetParameterHeaderData<Country>()).ChildsData[typeof(City).FullName!]);
 
-        var values = await service.GetSelectValues<City>("Pays");
+        var values = await Service.GetSelectValues<City>("Pays");
         Assert.Equal("Espagne", Assert.Single(values!).Value);
     }
 
     [Fact]
     public async Task DocumentIsUploadedDownloadedAndDeleted()
     {
-        var service = _api.Service;
-        var url = service.GetAddDocumentUrl().Combine(false, typeof(Country).FullName!, typeof(Country).Assembly.FullName!).ToString();
+        var url = Service.GetAddDocumentUrl().Combine(false, typeof(Country).FullName!, typeof(Country).Assembly.FullName!).ToString();
         var form = new MultipartFormDataContent { { new ByteArrayContent("drapeau"u8.ToArray()), "file", "drapeau.txt" } };
 
-        var upload = await _api.Client.PostAsync(url, form);
+        var upload = await Client.PostAsync(url, form);
         var id = JsonConvert.DeserializeObject<string>(await upload.Content.ReadAsStringAsync())!;
 
-        var download = await _api.Client.GetAsync(service.GetDownloadUri(id));
+        var download = await Client.GetAsync(Service.GetDownloadUri(id));
         Assert.Equal(("drapeau", "drapeau.txt"), (await download.Content.ReadAsStringAsync(), download.Content.Headers.ContentDisposition!.FileName));
 
-        await service.DeleteDocument(id);
-        Assert.Equal(System.Net.HttpStatusCode.NotFound, (await _api.Client.GetAsync(service.GetDownloadUri(id))).StatusCode);
+        await Service.DeleteDocument(id);
+        Assert.Equal(System.Net.HttpStatusCode.NotFound, (await Client.GetAsync(Service.GetDownloadUri(id))).StatusCode);
     }
 
     [Fact]
@@ -74,7 +69,7 @@ public class ServiceTests
         unknown.DefineDefaultConstructor(MethodAttributes.Public);
         var getHeader = typeof(ParameterFrontService).GetMethod(nameof(ParameterFrontService.GetParameterHeaderData))!.MakeGenericMethod(unknown.CreateType());
 
-        var exception = await Assert.ThrowsAsync<ErrorDataException>(() => (Task<ParameterHeaderData>)getHeader.Invoke(_api.Service, null)!);
+        var exception = await Assert.ThrowsAsync<ErrorDataException>(() => (Task<ParameterHeaderData>)getHeader.Invoke(Service, null)!);
 
         Assert.Equal("L'entité Unknown.Entity est inconnue", exception.CustomErrorData.Message);
     }
