@@ -38,8 +38,8 @@ public static class BlazorParameterApi
         public string Label(Type type, string? id)
         {
             if (id == null || !Entities(type).TryGetValue(id, out var entity)) return "";
-            var column = GetHeaderData(type).Columns.FirstOrDefault(c => c.EParameterType == EParameterType.Text);
-            return column == null ? id : type.GetProperty(column.PropertyName)!.GetValue(entity)?.ToString() ?? "";
+            var property = type.GetProperties().FirstOrDefault(p => p.Name != nameof(IParametrable.Id) && GetParameterType(p) == EParameterType.Text);
+            return property == null ? id : property.GetValue(entity)?.ToString() ?? "";
         }
 
         public ParameterEntitiesData<T> GetEntitiesData<T>() where T : class, IParametrable, new()
