@@ -302,7 +302,16 @@ namespace BlazorParameter.Front.Components
 
         private async Task Validate()
         {
-            await ParameterFrontService.AddOrUpdate(new ParametersFormData<T>(_editedData.Entity));
+            try
+            {
+                await ParameterFrontService.AddOrUpdate(new ParametersFormData<T>(_editedData.Entity));
+            }
+            catch (ErrorDataException e)
+            {
+                // La saisie reste en cours
+                await _modalService.ShowError(e.CustomErrorData, "Une erreur est survenue");
+                return;
+            }
             _editedData = null;
             await Reload();
             await Change.InvokeAsync();
@@ -319,7 +328,15 @@ namespace BlazorParameter.Front.Components
 
         private async Task Delete(T entity)
         {
-            await ParameterFrontService.Delete<T>(entity.Id);
+            try
+            {
+                await ParameterFrontService.Delete<T>(entity.Id);
+            }
+            catch (ErrorDataException e)
+            {
+                await _modalService.ShowError(e.CustomErrorData, "Une erreur est survenue");
+                return;
+            }
             await Reload();
             await Change.InvokeAsync();
         }

@@ -87,7 +87,9 @@ namespace BlazorParameter.Front.Components.Inputs
             {
                 _data = EntityData.GetPropertyValue(HeaderData.PropertyName) as Enum;
 
-                var values = EnumHelper.GetValuesOrdered(_data.GetType());
+                // Le type de la propriété : la valeur peut être nulle
+                var propertyType = typeof(T).GetProperty(HeaderData.PropertyName)!.PropertyType;
+                var values = EnumHelper.GetValuesOrdered(Nullable.GetUnderlyingType(propertyType) ?? propertyType);
                 
                 foreach (var value in values)
                 {

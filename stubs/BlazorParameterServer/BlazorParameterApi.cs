@@ -107,7 +107,7 @@ public static class BlazorParameterApi
             storage.Documents.TryGetValue(idDocument, out var document) ? Results.File(document.Content, document.ContentType, document.Name) : Results.NotFound());
 
         api.MapDelete("DeleteDocument", (string idDocument) =>
-            storage.Documents.TryRemove(idDocument, out _) ? Results.Ok() : Results.NotFound());
+            storage.Documents.TryRemove(idDocument, out _) ? Results.Ok() : Results.NotFound(new ErrorData { Gere = true, Message = "Le document est introuvable" }));
 
         return endpoints;
     }

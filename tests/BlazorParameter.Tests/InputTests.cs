@@ -3,6 +3,7 @@ using BlazorParameter.Commons.Enums;
 using BlazorParameter.Example;
 using BlazorParameter.Front.Components.Inputs;
 using Bunit;
+using Microsoft.AspNetCore.Components.Web;
 using Radzen;
 using Radzen.Blazor;
 
@@ -59,15 +60,32 @@ public class InputTests : ApiContext
     }
 
     [Fact]
-    public void EnumInputListsDescriptionsAndWritesChosenValue()
+    public async Task EnumInputListsDescriptionsAndWritesChosenValue()
     {
         var data = new ParameterEntityData<City>();
         var cut = RenderInput(data, EParameterType.Enum, nameof(City.Size));
 
         Assert.Equal(["Village", "Petite ville", "Grande ville"], cut.FindAll("li.rz-dropdown-item").Select(li => li.GetAttribute("aria-label")));
-        cut.Find("li[aria-label='Grande ville']").Click();
+        await cut.Find("li[aria-label='Grande ville']").ClickAsync(new MouseEventArgs());
 
         Assert.Equal(CitySize.City, data.Entity.Size);
+    }
+
+    public class District : BlazorParameter.Commons.Interfaces.IParametrable
+    {
+        public string Id { get; set; }
+
+        public CitySize? Size { get; set; }
+    }
+
+    [Fact]
+    public async Task EnumInputOnUnsetNullableValueListsAndWritesChosenValue()
+    {
+        var data = new ParameterEntityData<District>();
+
+        await RenderInput(data, EParameterType.Enum, nameof(District.Size)).Find("li[aria-label='Petite ville']").ClickAsync(new MouseEventArgs());
+
+        Assert.Equal(CitySize.Town, data.Entity.Size);
     }
 
     [Fact]
@@ -78,7 +96,7 @@ public class InputTests : ApiContext
         var data = new ParameterEntityData<City>();
         var cut = RenderInput(data, EParameterType.Entity, nameof(City.CountryId), "Pays");
 
-        cut.WaitForElement("li[aria-label=France]").Click();
+        await cut.WaitForElement("li[aria-label=France]").ClickAsync(new MouseEventArgs());
 
         Assert.Equal(franceId, data.Entity.CountryId);
     }

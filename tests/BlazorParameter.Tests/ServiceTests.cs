@@ -67,10 +67,19 @@ public class ServiceTests : ApiContext
         var module = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("Unknown"), AssemblyBuilderAccess.Run).DefineDynamicModule("Unknown");
         var unknown = module.DefineType("Unknown.Entity", TypeAttributes.Public, typeof(Country));
         unknown.DefineDefaultConstructor(MethodAttributes.Public);
-        var getHeader = typeof(ParameterFrontService).GetMethod(nameof(ParameterFrontService.GetParameterHeaderData))!.MakeGenericMethod(unknown.CreateType());
+        var type = unknown.CreateType();
+        Task Call(string name, params object[] args) => (Task)typeof(ParameterFrontService).GetMethod(name)!.MakeGenericMethod(type).Invoke(Service, args)!;
 
-        var exception = await Assert.ThrowsAsync<ErrorDataException>(() => (Task<ParameterHeaderData>)getHeader.Invoke(Service, null)!);
-
-        Assert.Equal("L'entité Unknown.Entity est inconnue", exception.CustomErrorData.Message);
+        // Lecture, enregistrement et suppression lèvent chacun l'erreur du serveur
+        foreach (var call in new Func<Task>[]
+                 {
+                     () => Call(nameof(ParameterFrontService.GetParameterHeaderData)),
+                     () => Call(nameof(ParameterFrontService.AddOrUpdate), Activator.CreateInstance(typeof(ParametersFormData<>).MakeGenericType(type), Activator.CreateInstance(type))!),
+                     () => Call(nameof(ParameterFrontService.Delete), "1")
+                 })
+        {
+            var exception = await Assert.ThrowsAsync<ErrorDataException>(call);
+            Assert.Equal("L'entité Unknown.Entity est inconnue", exception.CustomErrorData.Message);
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System.Net.Http.Json;
 using BlazorParameter.Commons.DataObjects;
 using BlazorParameter.Commons.Interfaces;
+using ErrorHandler.Abstractions;
 using Hydra.Http;
 using Hydra.Http.Body;
 using Hydra.Http.Extents;
@@ -103,6 +104,8 @@ public class ParameterFrontService
 
 
         var response = await httpClient.SendAsync(request.Build());
+        if (!response.IsSuccessStatusCode)
+            throw new ErrorDataException(await response.Content.ReadFromJsonAsync<ErrorData>());
     }
     
     public async Task Delete<T>(string entityId) where T : class, IParametrable, new()
@@ -124,6 +127,8 @@ public class ParameterFrontService
 
 
         var response = await httpClient.SendAsync(request.Build());
+        if (!response.IsSuccessStatusCode)
+            throw new ErrorDataException(await response.Content.ReadFromJsonAsync<ErrorData>());
     }
     
     public async Task DeleteDocument(string idDocument)
@@ -143,6 +148,8 @@ public class ParameterFrontService
 
 
         var response = await httpClient.SendAsync(request.Build());
+        if (!response.IsSuccessStatusCode)
+            throw new ErrorDataException(await response.Content.ReadFromJsonAsync<ErrorData>());
     }
     
     public Uri GetDownloadUri(string idDocument)
