@@ -74,7 +74,7 @@ namespace BlazorParameter.Front.Components
             builder.AddComponentParameter(17, "ControllerURL", ControllerURL);
             builder.AddComponentParameter(18, "EntityName", SecondaryEntityName);
             builder.AddComponentParameter(19, "Height", "50%");
-            builder.AddComponentParameter(20, "Parent", (IParametrable)_selectedEntity);
+            builder.AddComponentParameter(20, "Parent", _selectedEntity);
             builder.AddComponentParameter(21, "ChildPropertyName", _childPropertyName);
             builder.AddComponentReferenceCapture(22, value => _secondaryParameter = (Parameter<TSecondaryEntity>)value);
             builder.CloseComponent();
