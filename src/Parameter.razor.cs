@@ -74,7 +74,7 @@ namespace BlazorParameter.Front.Components
 
             builder.OpenElement(5, "button");
             builder.AddAttribute(6, "class", "parameter-add-button");
-            builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(Add)));
+            builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Add));
             builder.AddContent(8, "Ajouter");
             builder.CloseElement();
 
@@ -202,12 +202,12 @@ namespace BlazorParameter.Front.Components
             builder.OpenElement(56, "td");
             builder.OpenElement(57, "button");
             builder.AddAttribute(58, "class", "parameter-validate-button");
-            builder.AddAttribute(59, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(Validate)));
+            builder.AddAttribute(59, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Validate));
             builder.AddContent(60, "Valider");
             builder.CloseElement();
             builder.OpenElement(61, "button");
             builder.AddAttribute(62, "class", "parameter-cancel-button");
-            builder.AddAttribute(63, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(Cancel)));
+            builder.AddAttribute(63, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Cancel));
             builder.AddContent(64, "Annuler");
             builder.CloseElement();
             builder.CloseElement();

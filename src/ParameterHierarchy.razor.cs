@@ -56,20 +56,20 @@ namespace BlazorParameter.Front.Components
 
             builder.OpenComponent<Parameter<TPrimaryEntity>>(3);
             builder.AddComponentParameter(4, "AllowSelection", true);
-            builder.AddComponentParameter(5, "Change", EventCallback.Factory.Create(this, new Func<Task>(OnPrimaryChange)));
+            builder.AddComponentParameter(5, "Change", EventCallback.Factory.Create(this, OnPrimaryChange));
             builder.AddComponentParameter(6, "ControllerURL", ControllerURL);
             builder.AddComponentParameter(7, "EntityName", PrimaryEntityName);
             builder.AddComponentParameter(8, "Class", ClassTable);
             builder.AddComponentParameter(9, "Height", "50%");
-            builder.AddComponentParameter(10, "OnRowSelected", EventCallback.Factory.Create(this, new Func<Task>(ReloadSecondaryParameter)));
+            builder.AddComponentParameter(10, "OnRowSelected", EventCallback.Factory.Create(this, ReloadSecondaryParameter));
             builder.AddComponentParameter(11, "SelectedEntity", _selectedEntity);
-            builder.AddComponentParameter(12, "SelectedEntityChanged", EventCallback.Factory.Create<TPrimaryEntity>(this, new Action<TPrimaryEntity>(value => _selectedEntity = value)));
+            builder.AddComponentParameter(12, "SelectedEntityChanged", EventCallback.Factory.Create<TPrimaryEntity>(this, value => _selectedEntity = value));
             builder.CloseComponent();
 
             builder.AddMarkupContent(13, "\n    ");
 
             builder.OpenComponent<Parameter<TSecondaryEntity>>(14);
-            builder.AddComponentParameter(15, "Change", EventCallback.Factory.Create(this, new Func<Task>(Onchange)));
+            builder.AddComponentParameter(15, "Change", EventCallback.Factory.Create(this, Onchange));
             builder.AddComponentParameter(16, "Class", ClassTable);
             builder.AddComponentParameter(17, "ControllerURL", ControllerURL);
             builder.AddComponentParameter(18, "EntityName", SecondaryEntityName);

@@ -23,10 +23,10 @@ namespace BlazorParameter.Front.Components.Inputs
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<RadzenCheckBox<bool>>(0);
-            builder.AddComponentParameter(1, "Change", EventCallback.Factory.Create<bool>(this, new Action(UpdateValue)));
+            builder.AddComponentParameter(1, "Change", EventCallback.Factory.Create<bool>(this, UpdateValue));
             builder.AddComponentParameter(2, "class", "form-input parameter-input parameter-input-checkbox");
             builder.AddComponentParameter(3, "Value", _data);
-            builder.AddComponentParameter(4, "ValueChanged", EventCallback.Factory.Create<bool>(this, new Action<bool>(value => _data = value)));
+            builder.AddComponentParameter(4, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => _data = value));
             builder.AddComponentParameter(5, "ValueExpression", (Expression<Func<bool>>)(() => _data));
             builder.CloseComponent();
         }

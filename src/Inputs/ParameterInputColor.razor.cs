@@ -32,9 +32,9 @@ namespace BlazorParameter.Front.Components.Inputs
             builder.AddComponentParameter(3, "ShowHSV", true);
             builder.AddComponentParameter(4, "ShowRGBA", true);
             builder.AddComponentParameter(5, "ShowColors", false);
-            builder.AddComponentParameter(6, "Change", EventCallback.Factory.Create<string>(this, new Action(UpdateValue)));
+            builder.AddComponentParameter(6, "Change", EventCallback.Factory.Create<string>(this, UpdateValue));
             builder.AddComponentParameter(7, "Value", _data);
-            builder.AddComponentParameter(8, "ValueChanged", EventCallback.Factory.Create<string>(this, new Action<string>(value => _data = value)));
+            builder.AddComponentParameter(8, "ValueChanged", EventCallback.Factory.Create<string>(this, value => _data = value));
             builder.AddComponentParameter(9, "ValueExpression", (Expression<Func<string>>)(() => _data));
             builder.CloseComponent();
         }

@@ -31,9 +31,9 @@ namespace BlazorParameter.Front.Components.Inputs
             builder.AddComponentParameter(3, "AllowClear", true);
             builder.AddComponentParameter(4, "AllowInput", true);
             builder.AddComponentParameter(5, "DateFormat", "dd/MM/yyyy");
-            builder.AddComponentParameter(6, "Change", EventCallback.Factory.Create<DateTime?>(this, new Action(UpdateValue)));
+            builder.AddComponentParameter(6, "Change", EventCallback.Factory.Create<DateTime?>(this, UpdateValue));
             builder.AddComponentParameter(7, "Value", _data);
-            builder.AddComponentParameter(8, "ValueChanged", EventCallback.Factory.Create<DateTime?>(this, new Action<DateTime?>(value => _data = value)));
+            builder.AddComponentParameter(8, "ValueChanged", EventCallback.Factory.Create<DateTime?>(this, value => _data = value));
             builder.AddComponentParameter(9, "ValueExpression", (Expression<Func<DateTime?>>)(() => _data));
             builder.CloseComponent();
         }

@@ -67,7 +67,7 @@ namespace BlazorParameter.Front.Components.Inputs
             {
                 builder.OpenElement(8, "button");
                 builder.AddAttribute(9, "class", "parameter-input-do-button ");
-                builder.AddAttribute(10, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(ClearData)));
+                builder.AddAttribute(10, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClearData));
                 builder.AddContent(11, "x");
                 builder.CloseElement();
             }
@@ -82,9 +82,9 @@ namespace BlazorParameter.Front.Components.Inputs
             builder.AddComponentParameter(17, "title", "Choisir un fichier");
             builder.AddComponentParameter(18, "ChooseText", "...");
             builder.AddComponentParameter(19, "Url", GetUploadUrl());
-            builder.AddComponentParameter(20, "Complete", EventCallback.Factory.Create<UploadCompleteEventArgs>(this, new Action<UploadCompleteEventArgs>(UpdateValue)));
-            builder.AddComponentParameter(21, "Progress", EventCallback.Factory.Create<UploadProgressArgs>(this, new Action<UploadProgressArgs>(UpdateName)));
-            builder.AddComponentParameter(22, "Error", EventCallback.Factory.Create<UploadErrorEventArgs>(this, new Func<UploadErrorEventArgs, Task>(OnError)));
+            builder.AddComponentParameter(20, "Complete", EventCallback.Factory.Create<UploadCompleteEventArgs>(this, UpdateValue));
+            builder.AddComponentParameter(21, "Progress", EventCallback.Factory.Create<UploadProgressArgs>(this, UpdateName));
+            builder.AddComponentParameter(22, "Error", EventCallback.Factory.Create<UploadErrorEventArgs>(this, OnError));
             builder.AddComponentParameter(23, "Accept", HeaderData.DocTypes);
             builder.AddComponentReferenceCapture(24, value => _upload = (RadzenUpload)value);
             builder.CloseComponent();

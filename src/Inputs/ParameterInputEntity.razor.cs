@@ -43,10 +43,10 @@ namespace BlazorParameter.Front.Components.Inputs
             builder.AddComponentParameter(4, "Data", _selectDatas);
             builder.AddComponentParameter(5, "ValueProperty", "Key");
             builder.AddComponentParameter(6, "TextProperty", "Value");
-            builder.AddComponentParameter(7, "Change", EventCallback.Factory.Create<object>(this, new Action(UpdateValue)));
+            builder.AddComponentParameter(7, "Change", EventCallback.Factory.Create<object>(this, UpdateValue));
             builder.AddComponentParameter(8, "class", "form-input parameter-input parameter-input-entity");
             builder.AddComponentParameter(9, "Value", _data);
-            builder.AddComponentParameter(10, "ValueChanged", EventCallback.Factory.Create<string>(this, new Action<string>(value => _data = value)));
+            builder.AddComponentParameter(10, "ValueChanged", EventCallback.Factory.Create<string>(this, value => _data = value));
             builder.AddComponentParameter(11, "ValueExpression", (Expression<Func<string>>)(() => _data));
             builder.CloseComponent();
         }

@@ -45,10 +45,10 @@ namespace BlazorParameter.Front.Components.Inputs
             builder.AddComponentParameter(4, "Data", _selectDatas);
             builder.AddComponentParameter(5, "ValueProperty", "Key");
             builder.AddComponentParameter(6, "TextProperty", "Value");
-            builder.AddComponentParameter(7, "Change", EventCallback.Factory.Create<object>(this, new Action(UpdateValue)));
+            builder.AddComponentParameter(7, "Change", EventCallback.Factory.Create<object>(this, UpdateValue));
             builder.AddComponentParameter(8, "class", "form-input parameter-input parameter-input-enum");
             builder.AddComponentParameter(9, "Value", _data);
-            builder.AddComponentParameter(10, "ValueChanged", EventCallback.Factory.Create<Enum>(this, new Action<Enum>(value => _data = value)));
+            builder.AddComponentParameter(10, "ValueChanged", EventCallback.Factory.Create<Enum>(this, value => _data = value));
             builder.AddComponentParameter(11, "ValueExpression", (Expression<Func<Enum>>)(() => _data));
             builder.CloseComponent();
         }
