@@ -104,8 +104,7 @@ public class ParameterFrontService
 
 
         var response = await httpClient.SendAsync(request.Build());
-        if (!response.IsSuccessStatusCode)
-            throw new ErrorDataException(await response.Content.ReadFromJsonAsync<ErrorData>());
+        await ThrowIfError(response);
     }
     
     public async Task Delete<T>(string entityId) where T : class, IParametrable, new()
@@ -127,8 +126,7 @@ public class ParameterFrontService
 
 
         var response = await httpClient.SendAsync(request.Build());
-        if (!response.IsSuccessStatusCode)
-            throw new ErrorDataException(await response.Content.ReadFromJsonAsync<ErrorData>());
+        await ThrowIfError(response);
     }
     
     public async Task DeleteDocument(string idDocument)
@@ -148,8 +146,7 @@ public class ParameterFrontService
 
 
         var response = await httpClient.SendAsync(request.Build());
-        if (!response.IsSuccessStatusCode)
-            throw new ErrorDataException(await response.Content.ReadFromJsonAsync<ErrorData>());
+        await ThrowIfError(response);
     }
     
     public Uri GetDownloadUri(string idDocument)
@@ -171,6 +168,15 @@ public class ParameterFrontService
         return uri;
     }
     
+    /// <summary>
+    /// Une réponse en erreur lève ErrorDataException avec l'ErrorData du corps
+    /// </summary>
+    private static async Task ThrowIfError(HttpResponseMessage response)
+    {
+        if (!response.IsSuccessStatusCode)
+            throw new ErrorDataException(await response.Content.ReadFromJsonAsync<ErrorData>());
+    }
+
     private Uri GetBaseBlazorParameterUri()
     {
         return httpClient.BaseAddress!.Combine(false, "api", "BlazorParameter");
