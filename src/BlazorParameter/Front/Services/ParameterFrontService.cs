@@ -156,16 +156,12 @@ public class ParameterFrontService
             { "idDocument", idDocument},
         };
 
-        var uri = GetBaseBlazorParameterUri().Combine(parameters, false, "GetDocument");
-
-        return uri;
+        return GetBaseBlazorParameterUri().Combine(parameters, false, "GetDocument");
     }
     
     public Uri GetAddDocumentUrl()
     {
-        var uri = GetBaseBlazorParameterUri().Combine(false, "AddDocument");
-
-        return uri;
+        return GetBaseBlazorParameterUri().Combine(false, "AddDocument");
     }
     
     /// <summary>
